@@ -50,9 +50,7 @@ public class GameController : MonoBehaviour {
         if (player.activeInHierarchy == false) {
             loseText.text = "You Lose!";
             restartText.text = "Press 'R' to restart";
-            // cat is only set once SpawnCat has run, so losing or winning before spawnWait has
-            // passed reaches this with no cat.
-            cat.SetActive(false);
+            if (cat != null) cat.SetActive(false);
             // Checking the clip makes the lose sound start once instead of restarting every frame.
             if(sfxSource.clip != sfx2) {
                 musicSource2.volume = 0.33333f;
@@ -66,7 +64,7 @@ public class GameController : MonoBehaviour {
         if (playerController.GetComponent<PlayerController>().gameWin == true) {
             winText.text = "You Win!";
             restartText.text = "Press 'R' to restart";
-            cat.SetActive(false);
+            if (cat != null) cat.SetActive(false);
             // Moves the player out of the play area and hides its sprite so no further pickups or
             // hazards are touched after winning.
             player.transform.position = new Vector2(80.0f, 100.0f);
