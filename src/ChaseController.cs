@@ -62,18 +62,19 @@ public class ChaseController : MonoBehaviour {
     {
         // Runs in LateUpdate so the leader has already moved this frame when its position is
         // recorded.
+        var lastX = transform.position.x;
         if (startFollow == true)
         {
             Follow();
         }
 
-        // Animation and facing come from the physics velocity, so a sign change between frames
-        // turns the sprite around.
-        if (rb2d.velocity.x > 0f)
+        // Animation and facing come from how far Follow moved the pursuer this frame, as it sets the
+        // position directly and leaves the physics velocity near zero.
+        if (transform.position.x > lastX)
         {
             moveHorizontal = 1f;
         }
-        else if (rb2d.velocity.x < 0f)
+        else if (transform.position.x < lastX)
         {
             moveHorizontal = -1f;
         }

@@ -86,6 +86,8 @@ public class GameController : MonoBehaviour {
             Application.Quit();
     }
     void SpawnCat() {
+        // A round lost before the spawn leaves no active player for the pursuer to find.
+        if (player.activeInHierarchy == false) return;
         Instantiate(reaper, catSpawn.position, catSpawn.rotation);
         countdown.SetActive(true);
         // Finds the spawned pursuer by tag instead of keeping the Instantiate result, so the

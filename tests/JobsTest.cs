@@ -51,6 +51,10 @@ public class JobsTest {
         touch(3, "Pickup");
         Assert.EndsWith("player (80, 100) facing 1 State 0 hidden | Score: 8 | Lives: 6 | Destruction aborted. | Press 'R' to restart | You Win! | music1 volume 1 | sfx1 volume 0.33",
             play("wait 0.1"));
+
+        Program.start();
+        Assert.EndsWith("player (80, 100) facing 1 State 0 hidden | Score: 8 | Lives: 6 | Press 'R' to restart | You Win! | music1 volume 1",
+            touch(8, "Pickup") + play("wait 0.1"));
     }
 
     [Fact]
@@ -118,6 +122,7 @@ public class JobsTest {
         Console.SetError(errors);
         var first = player;
         touch(5, "Enemy");
+        Assert.EndsWith("You Lose! | Press 'R' to restart | music1 volume 1 | sfx2 volume 1", play("wait 3.5"));
         Assert.EndsWith("player (0, 0) facing 1 State 0 shown | Score: 0 | Lives: 5 | music1 volume 1", play("press R"));
         Assert.Equal("", errors.ToString());
         Assert.NotSame(first, player);
@@ -127,7 +132,7 @@ public class JobsTest {
     }
 
     [Fact]
-    public void Pursuer_retraces_the_path_a_second_behind_and_faces_its_velocity() {
+    public void Pursuer_retraces_the_path_a_second_behind_and_faces_the_way_it_moves() {
         play("land", "hold RightArrow", "wait 0.5", "release RightArrow", "wait 4", "hold UpArrow");
         var path = new List<Vector2>();
         for (int i = 0; i < 60; i++) {
@@ -138,9 +143,10 @@ public class JobsTest {
         Assert.True(path[9].y > 0);
         Assert.True(Vector2.Distance(path[9], cat.transform.position) < 0.01f);
 
-        cat.GetComponent<Rigidbody2D>().velocity = new Vector2(-1, 0);
         cat.SendMessage("OnCollisionEnter2D", new Collision2D { collider = GameObject.FindWithTag("Ground").GetComponent<Collider2D>() });
         Assert.Contains("Cat State 1", play("wait 0.02"));
+        Assert.Equal(1f, cat.transform.localScale.x);
+        play("hold LeftArrow", "wait 2");
         Assert.Equal(-1f, cat.transform.localScale.x);
     }
 }
