@@ -76,7 +76,7 @@ public static class Program {
     }
 
     static GameObject find(string tag) => Engine.objects.First(o => o.tag == tag);
-    static Collision2D ground() => new Collision2D { collider = find("Ground").GetComponent<Collider2D>() };
+    public static Collision2D ground() => new Collision2D { collider = find("Ground").GetComponent<Collider2D>() };
 
     static string status() {
         var player = find("Player");

@@ -53,8 +53,9 @@ public class JobsTest {
             play("wait 0.1"));
 
         Program.start();
+        touch(8, "Pickup");
         Assert.EndsWith("player (80, 100) facing 1 State 0 hidden | Score: 8 | Lives: 6 | Press 'R' to restart | You Win! | music1 volume 1",
-            touch(8, "Pickup") + play("wait 0.1"));
+            play("wait 0.1"));
     }
 
     [Fact]
@@ -143,7 +144,7 @@ public class JobsTest {
         Assert.True(path[9].y > 0);
         Assert.True(Vector2.Distance(path[9], cat.transform.position) < 0.01f);
 
-        cat.SendMessage("OnCollisionEnter2D", new Collision2D { collider = GameObject.FindWithTag("Ground").GetComponent<Collider2D>() });
+        cat.SendMessage("OnCollisionEnter2D", Program.ground());
         Assert.Contains("Cat State 1", play("wait 0.02"));
         Assert.Equal(1f, cat.transform.localScale.x);
         play("hold LeftArrow", "wait 2");
