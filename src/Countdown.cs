@@ -26,7 +26,7 @@ public class Countdown : MonoBehaviour {
             // Deactivating itself stops Update, so the final message stays on screen.
             this.gameObject.SetActive(false);
         }
-        if (playerController.GetComponent<PlayerController>().gameWin == true) {
+        if (playerController.gameWin == true) {
             countdownText.text = "Destruction aborted.";
             this.gameObject.SetActive(false);
         }

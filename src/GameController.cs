@@ -38,7 +38,6 @@ public class GameController : MonoBehaviour {
         restartText.text = "";
         winText.text = "";
         countdownText.text = "";
-        playerSprite = playerSprite.GetComponent<SpriteRenderer>();
 
         musicSource.clip = music1;
         musicSource.Play();
@@ -61,7 +60,7 @@ public class GameController : MonoBehaviour {
             }
         }
         
-        if (playerController.GetComponent<PlayerController>().gameWin == true) {
+        if (playerController.gameWin == true) {
             winText.text = "You Win!";
             restartText.text = "Press 'R' to restart";
             if (cat != null) cat.SetActive(false);
