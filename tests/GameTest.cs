@@ -7,8 +7,8 @@ using Xunit;
 
 // The stand-in's state is shared, so the tests stay in one class, each on SampleScene loaded anew.
 // Most read the example's own line of what a player would see.
-public class JobsTest {
-    public JobsTest() {
+public class GameTest {
+    public GameTest() {
         Engine.held.Clear();
         Engine.quitting = false;
         Program.start();
