@@ -6,7 +6,6 @@ using UnityEngine;
 /// </summary>
 public class ChaseController : MonoBehaviour {
     public GameObject player;
-    private Rigidbody2D rb2d;
     private const int MAX_FPS = 60;
     public float lagSeconds = 1f;
     private bool facingRight = true;
@@ -26,7 +25,6 @@ public class ChaseController : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-        rb2d = GetComponent<Rigidbody2D>();
         TouchingGround = false;
         anim = GetComponent<Animator>();
         player = GameObject.FindWithTag("Player");
